@@ -80,14 +80,18 @@ namespace Stubs
                 {
                     context = this.listener.GetContext();
                 }
-                catch (Exception) when (!this.listener.IsListening)
+                catch (Exception)
                 {
+                    // Stop closed the listener.
                     return;
                 }
                 try
                 {
                     using (var response = context.Response)
                     {
+                        // One connection a request: a kept-alive connection that HttpListener drops
+                        // between two calls would fail the second call now and then.
+                        response.KeepAlive = false;
                         var body = new StreamReader(context.Request.InputStream).ReadToEnd();
                         byte[] bytes;
                         try
