@@ -115,11 +115,11 @@ namespace ZalleTec.CyvaZa
         {
             get
             {
-                // An index of -1 or one past the list end yields a fresh empty list from this
-                // check rather than an indexing error.
+                // An index of -1 or one past the list end, or a camera without a mode list, yields a
+                // fresh empty list rather than an indexing error or null.
                 if (this.SelectedCameraIndex > -1 && this.Cameras.Count > this.SelectedCameraIndex)
                 {
-                    return this.Cameras[this.SelectedCameraIndex].Configs;
+                    return this.Cameras[this.SelectedCameraIndex].Configs ?? new List<CameraConfigInfo>();
                 }
                 return new List<CameraConfigInfo>();
             }

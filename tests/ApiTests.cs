@@ -67,6 +67,11 @@ namespace Tests
             data.CameraConfigInfo.Width = 1;
             Assert.Equal(-1, data.SelectedCameraConfigIndex);
 
+            // An active camera without a mode list has no active mode.
+            data.Cameras[1].Configs = null;
+            Assert.Empty(data.SelectedCameraConfigs);
+            Assert.Equal(-1, data.SelectedCameraConfigIndex);
+
             data.ID = "9";
             Assert.Equal(-1, data.SelectedCameraIndex);
             Assert.Empty(data.SelectedCameraConfigs);

@@ -28,7 +28,7 @@ namespace Example
             {
                 var next = cameras.Cameras[(cameras.SelectedCameraIndex + 1) % cameras.Cameras.Count];
                 change.ID = next.ID;
-                change.CameraConfigInfo = next.Configs.LastOrDefault();
+                change.CameraConfigInfo = next.Configs?.LastOrDefault();
             }
             var changed = Api.CameraChange(change);
             Console.WriteLine("CameraChange to {0}: code {1}, msg {2}", change.ID, changed.Code, FirstLine(changed.Msg));
@@ -58,7 +58,7 @@ namespace Example
             {
                 foreach (var camera in reply.Data.Cameras)
                 {
-                    Console.WriteLine("  {0}: {1}", camera.UniqueTag, string.Join(", ", camera.Configs.Select(c => c.UniqueTag)));
+                    Console.WriteLine("  {0}: {1}", camera.UniqueTag, string.Join(", ", (camera.Configs ?? new List<CameraConfigInfo>()).Select(c => c.UniqueTag)));
                 }
                 Console.WriteLine("  active camera {0}, mode {1}", reply.Data.SelectedCameraIndex, reply.Data.SelectedCameraConfigIndex);
             }

@@ -152,8 +152,8 @@ namespace Stubs
                         {
                             return Reply(400, "no camera with id " + request.Id, null);
                         }
-                        var mode = request.ResolutionInfo ?? camera.ResolutionInfoList[0];
-                        if (!camera.ResolutionInfoList.Contains(mode))
+                        var mode = request.ResolutionInfo ?? camera.ResolutionInfoList?.FirstOrDefault();
+                        if (camera.ResolutionInfoList?.Contains(mode) != true)
                         {
                             return Reply(400, "camera " + camera.Id + " has no mode " + mode, null);
                         }
