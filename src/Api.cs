@@ -65,10 +65,12 @@ namespace ZalleTec.CyvaZa
                     requestStream.Write(postBytes, 0, postBytes.Length);
                 }
             }
-            var response = (HttpWebResponse)request.GetResponse();
-            var respBytes = ReadStream(response.GetResponseStream());
+            using (var response = (HttpWebResponse)request.GetResponse())
+            {
+                var respBytes = ReadStream(response.GetResponseStream());
 
-            return JsonConvert.DeserializeObject<F>(Encoding.UTF8.GetString(respBytes), ConverterJSON.Settings);
+                return JsonConvert.DeserializeObject<F>(Encoding.UTF8.GetString(respBytes), ConverterJSON.Settings);
+            }
         }
 
         // /rpc/camera/enum : 相机列表
@@ -93,9 +95,11 @@ namespace ZalleTec.CyvaZa
                 // type and parses nothing.
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(BaseURL + "/rpc/camera/frame");
                 request.Method = "GET";
-                var response = (HttpWebResponse)request.GetResponse();
-                var respBytes = ReadStream(response.GetResponseStream());
-                return respBytes;
+                using (var response = (HttpWebResponse)request.GetResponse())
+                {
+                    var respBytes = ReadStream(response.GetResponseStream());
+                    return respBytes;
+                }
 #pragma warning disable CA1031 // 不捕获常规异常类型
             }
             catch (Exception e)
