@@ -97,8 +97,7 @@ namespace ZalleTec.CyvaZa
                 request.Method = "GET";
                 using (var response = (HttpWebResponse)request.GetResponse())
                 {
-                    var respBytes = ReadStream(response.GetResponseStream());
-                    return respBytes;
+                    return ReadStream(response.GetResponseStream());
                 }
 #pragma warning disable CA1031 // 不捕获常规异常类型
             }
